@@ -1,0 +1,171 @@
+using UnityEngine;
+
+/// <summary>
+/// Each frame, moves the carried light to the player's tile, recalculates light when that tile
+/// changes, and sets each magic mirror to glass or mirror.
+/// </summary>
+public class PlayerChecker : MonoBehaviour
+{
+    [Tooltip("プレイヤーオブジェクト")]
+    public GameObject player;
+    private Vector3 playerPos = new Vector3(0, 0, 0);
+    [Tooltip("ライトマネージャーオブジェクト")]
+    public LightManager lightManager;
+    [HideInInspector]
+    public bool isTaking;
+    [HideInInspector]
+    public int lightNum;
+    [HideInInspector]
+    public int playerPosX;
+    [HideInInspector]
+    public int playerPosY;
+    [HideInInspector]
+    public bool[,] isIntensityCompare;
+    private GameObject[] magicMirror;
+    [Tooltip("マジックミラーのガラスマテリアル")]
+    public Material magicMirrorGlassMaterial;
+    [Tooltip("マジックミラーの鏡マテリアル")]
+    public Material magicMirrorMirrorMaterial;
+    private Material[] material;
+    [HideInInspector]
+    public bool[] isMirror;
+    private bool isFirst = true;
+    private Vector3[] magicMirrorPos;
+    /// <summary>
+    /// 99 lies outside any tile index, so the first position read always differs and triggers a
+    /// calculation.
+    /// </summary>
+    private int oldLightPosX = 99;
+    private int oldLightPosY = 99;
+    private int nowLightPosX = 99;
+    private int nowLightPosY = 99;
+    private LightCalcurater lightCalc;
+    // Start is called before the first frame update
+    void Start()
+    {
+        for (int i = 0; i < lightManager.magicMirrorNum; i++)
+        {
+            // magicMirror, magicMirrorPos, material and isMirror must already be sized to
+            // magicMirrorNum.
+            magicMirrorPos[i] = magicMirror[i].transform.position;
+        }
+        lightCalc = GameObject.Find("LightCalcurater").GetComponent<LightCalcurater>();
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        // Done on the first Update rather than in Start, because the wall objects come from
+        // LightManager and its lookup must already be filled.
+        if (isFirst)//鏡状態初期化
+        {
+            for (int i = 0; i < lightManager.magicMirrorNum; i++)
+            {
+                magicMirror[i] = lightManager.checkGameObjectWall[lightManager.magicMirror[i].posX, lightManager.magicMirror[i].posY, lightManager.magicMirror[i].posW];
+                material[i] = magicMirror[i].GetComponent<MeshRenderer>().material;
+            }
+            isFirst = false;
+        }
+        if (isTaking)//光位置初期化
+        {
+            playerPos = player.transform.position;
+            for (int i = 0; i < lightManager.stageSizeX; i++)
+            {
+                // Half-open band (i - 0.5, i + 0.5], so x = 2.5 maps to tile 2 and x = 2.51 maps
+                // to tile 3.
+                if(-0.5 + i < playerPos.x && playerPos.x <= 0.5 + i)
+                {
+                    lightManager.lightInformation[lightNum].posX = i;
+                    nowLightPosX = i;
+                }
+            }
+            for (int i = 0; i < lightManager.stageSizeY; i++)
+            {
+                if (-0.5 + i < playerPos.z && playerPos.z <= 0.5 + i)
+                {
+                    lightManager.lightInformation[lightNum].posY = i;
+                    nowLightPosY = i;
+                }
+            }
+            // Recalculates only when the tile changes, not every frame the player moves.
+            if (nowLightPosX != oldLightPosX || nowLightPosY != oldLightPosY)//光位置格納計算
+            {
+                oldLightPosX = nowLightPosX;
+                oldLightPosY = nowLightPosY;
+                lightManager.LightIntensityCalculator();
+            }
+            
+            
+        }
+
+        WallInfo[,] wallSet = lightCalc.wallMap;
+
+        var yMax = wallSet.GetUpperBound(0);
+        var xMax = wallSet.GetUpperBound(1);
+
+        for (var y = wallSet.GetLowerBound(0); y <= yMax; y++)
+        {
+            for (var x = wallSet.GetLowerBound(1); x <= xMax; x++)
+            {
+                WallInfo temp = wallSet[y, x];
+                if (temp != null)
+                {
+                    _ = temp.wallType;
+                }
+            }
+        }
+
+
+        for (int i = 0; i < lightManager.magicMirrorNum; i++)//鏡状態切り替え
+        {
+            // Only side-0 mirrors are switched. Whether the player is above the wall chooses which
+            // way is passed to MagicMirrorCalculator.
+            if (lightManager.magicMirror[i].posW == 0)
+            {
+                if (playerPos.y > lightManager.checkGameObjectWall[lightManager.magicMirror[i].posX,lightManager.magicMirror[i].posY,lightManager.magicMirror[i].posW].transform.position.y)
+                {
+                    if (lightManager.MagicMirrorCalculator(magicMirrorPos[i], LightManager.LightWayList.minus))
+                    {
+                        // The material changes only on a state change, which the isMirror flag
+                        // tracks.
+                        if (isMirror[i])
+                        {
+                            isMirror[i] = false;
+                            material[i] = magicMirrorGlassMaterial;
+                        }
+                    }
+                    else
+                    {
+                        if (!isMirror[i])
+                        {
+                            isMirror[i] = true;
+                            material[i] = magicMirrorMirrorMaterial;
+                        }
+                    }
+
+                }
+                else
+                {
+                    if (lightManager.MagicMirrorCalculator(magicMirrorPos[i], LightManager.LightWayList.plus))
+                    {
+                        if (isMirror[i])
+                        {
+                            isMirror[i] = false;
+                            material[i] = magicMirrorGlassMaterial;
+                        }
+                    }
+                    else
+                    {
+                        if (!isMirror[i])
+                        {
+                            isMirror[i] = true;
+                            material[i] = magicMirrorMirrorMaterial;
+                        }
+                    }
+                }
+            }
+        }
+
+
+    }
+}
