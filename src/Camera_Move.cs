@@ -28,8 +28,7 @@ public class Camera_Move : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // The camera must be a child of the player; the player position is captured once here and
-        // not refreshed.
+        // The camera must be a child of the player.
         player = transform.parent.gameObject;
         playerPos = transform.parent.position;
         stage = GameObject.Find("GameManagers").GetComponent<StageInfo>();
@@ -49,6 +48,7 @@ public class Camera_Move : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        CheckShieldings();
     }
 
     // 見下ろすメソッド
@@ -78,9 +78,8 @@ public class Camera_Move : MonoBehaviour
     }
     //隙間を見れるようにするメソッド
     private void CheckShieldings() {
-        // Casts from the camera toward the player's stored start position, limited to that
-        // distance.
-        Vector3 vec = playerPos - this.transform.position;
+        // Casts from the camera toward where the player now stands, limited to that distance.
+        Vector3 vec = player.transform.position - this.transform.position;
         Vector3 direction = vec.normalized;
 
         var rayHits = Physics.RaycastAll(new Ray(this.transform.position, direction), vec.magnitude, layerMask_);

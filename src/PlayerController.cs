@@ -174,8 +174,7 @@ public class PlayerController : MonoBehaviour
         save = (transform.position, transform.eulerAngles);
     }
     /// <summary>
-    /// The held torch is released but takingTorch keeps its reference, so the next Enter treats it
-    /// as still held.
+    /// The held torch is released and the hand emptied; posV2I follows the loaded position.
     /// </summary>
     public void OnLoad()
     {
@@ -183,9 +182,11 @@ public class PlayerController : MonoBehaviour
         {
             takingTorch.gameObject.transform.parent = TorchMng.gameObject.transform;
             takingTorch.OnRelease();
+            takingTorch = null;
         }
         transform.position = save.pos;
         transform.eulerAngles = save.rot;
+        UpdatePosV2I();
     }
 
     public void OnRetry()
@@ -198,11 +199,13 @@ public class PlayerController : MonoBehaviour
         {
             takingTorch.gameObject.transform.parent = TorchMng.gameObject.transform;
             takingTorch.OnRelease();
+            takingTorch = null;
         }
         // Waits 0.5 s so the reset happens behind the fade started by the retry transition.
         yield return new WaitForSeconds(0.5f);
         transform.position = init.pos;
         transform.eulerAngles = init.rot;
+        UpdatePosV2I();
     }
 
     /// <summary>

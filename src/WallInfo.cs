@@ -67,3 +67,19 @@ public class WallInfo : MonoBehaviour
         wallRend.material = isPass == true ? materials[0] : materials[2];
     }
 }
+
+public enum WallType
+{
+    Normal,
+    Glass,
+    Mirror,
+    MagicMirror
+}
+
+// ／＝Ｚ、＼＝Ｎ
+public enum Corner
+{
+    None,
+    Ｚ,
+    Ｎ
+}
