@@ -31,12 +31,7 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         Engine.Reset();
-        Scenes.Walls.Clear();
-        Scenes.Walls.AddRange(walls);
-        Scenes.Torches.Clear();
-        Scenes.Torches.AddRange(torches);
-        Scenes.Enemies.Clear();
-        Scenes.Enemies.AddRange(enemies);
+        Layout(walls.ToArray(), torches.ToArray(), enemies.ToArray());
         Scenes.PlayerStart = new Vector2Int(0, 0);
         Scenes.GoalCell = new Vector2Int(6, 3);
         File.Delete(prefs);
