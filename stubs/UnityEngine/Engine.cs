@@ -2,7 +2,6 @@
 // continuations, scene loads, destruction), Time, Input, Debug and PlayerPrefs. Engine is the loop
 // that the host drives; the rest have the engine's names.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
@@ -110,9 +109,7 @@ namespace UnityEngine
         private static void Frame()
         {
             frameCount++;
-            float now = (float)clock.Elapsed.TotalSeconds;
-            Time.deltaTime = now - Time.time;
-            Time.time = now;
+            Time.time = (float)clock.Elapsed.TotalSeconds;
             Input.NextFrame();
 
             List<MonoBehaviour> live = behaviours.Where(b => !b.destroyed && !b.pendingDestroy && b.enabled && b.gameObject.activeInHierarchy).ToList();
@@ -227,7 +224,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float deltaTime { get; internal set; }
     }
 
     public enum KeyCode { Return, Space, A, D, S, W, X, Z, RightArrow, LeftArrow }
