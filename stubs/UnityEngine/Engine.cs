@@ -316,7 +316,11 @@ namespace UnityEngine.SceneManagement
         // named scene is built.
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
-            Action builder = builders[sceneName];
+            if (!builders.TryGetValue(sceneName, out Action builder))
+            {
+                Debug.LogError($"Scene '{sceneName}' couldn't be loaded: the host has no scene of that name");
+                return null;
+            }
             var operation = new AsyncOperation();
             Engine.pendingLoad = () =>
             {
