@@ -193,44 +193,20 @@ public static class Scenes
         SceneButton("Button_Settings", "Settings");
         SceneButton("Button_Title", null);
 
-        Event(input, "eventOnKeyDown_W").AddListener(player.OnWKeyDown);
-        Event(input, "eventOnKeyDown_W").AddListener(audio.OnMove);
-        Event(input, "eventOnKeyDown_A").AddListener(player.OnAKeyDown);
-        Event(input, "eventOnKeyDown_A").AddListener(audio.OnMove);
-        Event(input, "eventOnKeyDown_S").AddListener(player.OnSKeyDown);
-        Event(input, "eventOnKeyDown_S").AddListener(audio.OnMove);
-        Event(input, "eventOnKeyDown_D").AddListener(player.OnDKeyDown);
-        Event(input, "eventOnKeyDown_D").AddListener(audio.OnMove);
-        Event(input, "eventOnKeyDown_Left").AddListener(player.OnLeftArrowKeyDown);
-        Event(input, "eventOnKeyDown_Right").AddListener(player.OnRightArrowKeyDown);
-        Event(input, "eventOnKeyDown_Enter").AddListener(player.OnEnterKeyDown);
-        Event(input, "eventOnKeyDown_Enter").AddListener(ui.OnEnterKeyDown);
-        Event(input, "eventOnKeyDown_Space").AddListener(cameraMove.OnSpaceKeyDown);
-        Event(input, "eventOnKeyDown_Space").AddListener(ui.OnSpaceKeyDown);
-        Event(input, "eventOnKeyDown_Z").AddListener(player.OnSave);
-        Event(input, "eventOnKeyDown_Z").AddListener(torchManager.SaveTorchInfos);
-        Event(input, "eventOnKeyDown_X").AddListener(player.OnLoad);
-        Event(input, "eventOnKeyDown_X").AddListener(torchManager.LoadTorchInfos);
-        Event(input, "eventOnKeyDown_X").AddListener(lightCalcurater.OnLoad);
-        Event(input, "eventOnKeyDown_X").AddListener(materialChanger.ChangeMaterial);
-
-        player.eventOnMoveComplete.AddListener(enemyChecker.OnMoveComplete);
-        player.eventOnMoveComplete.AddListener(materialChanger.ChangeMaterial);
-        player.eventOnMoveComplete.AddListener(ui.OnMoveComplete);
-        player.eventOnMoveComplete.AddListener(saveManager.OnMoveComplete);
-        Event(player, "eventOnStageClear").AddListener(saveManager.OnStageClear);
-        Event(player, "eventOnStageClear").AddListener(audio.OnStageClear);
-        Event(player, "eventOnStageClear").AddListener(ui.OnStageClear);
-        Event(player, "eventOnStageClear").AddListener(input.OnStageClear);
-        Event(enemyChecker, "eventOnGameOver").AddListener(ui.OnGameOver);
-        Event(enemyChecker, "eventOnGameOver").AddListener(input.OnGameOver);
-
-        retry.onClick.AddListener(player.OnRetry);
-        retry.onClick.AddListener(torchManager.OnRetry);
-        retry.onClick.AddListener(lightCalcurater.OnRetry);
-        retry.onClick.AddListener(input.OnRetry);
-        retry.onClick.AddListener(ui.OnRetry);
-        retry.onClick.AddListener(audio.OnButtonClick);
+        Wire(Event(input, "eventOnKeyDown_W"), player.OnWKeyDown, audio.OnMove);
+        Wire(Event(input, "eventOnKeyDown_A"), player.OnAKeyDown, audio.OnMove);
+        Wire(Event(input, "eventOnKeyDown_S"), player.OnSKeyDown, audio.OnMove);
+        Wire(Event(input, "eventOnKeyDown_D"), player.OnDKeyDown, audio.OnMove);
+        Wire(Event(input, "eventOnKeyDown_Left"), player.OnLeftArrowKeyDown);
+        Wire(Event(input, "eventOnKeyDown_Right"), player.OnRightArrowKeyDown);
+        Wire(Event(input, "eventOnKeyDown_Enter"), player.OnEnterKeyDown, ui.OnEnterKeyDown);
+        Wire(Event(input, "eventOnKeyDown_Space"), cameraMove.OnSpaceKeyDown, ui.OnSpaceKeyDown);
+        Wire(Event(input, "eventOnKeyDown_Z"), player.OnSave, torchManager.SaveTorchInfos);
+        Wire(Event(input, "eventOnKeyDown_X"), player.OnLoad, torchManager.LoadTorchInfos, lightCalcurater.OnLoad, materialChanger.ChangeMaterial);
+        Wire(player.eventOnMoveComplete, enemyChecker.OnMoveComplete, materialChanger.ChangeMaterial, ui.OnMoveComplete, saveManager.OnMoveComplete);
+        Wire(Event(player, "eventOnStageClear"), saveManager.OnStageClear, audio.OnStageClear, ui.OnStageClear, input.OnStageClear);
+        Wire(Event(enemyChecker, "eventOnGameOver"), ui.OnGameOver, input.OnGameOver);
+        Wire(retry.onClick, player.OnRetry, torchManager.OnRetry, lightCalcurater.OnRetry, input.OnRetry, ui.OnRetry, audio.OnButtonClick);
     }
 
     // The prefab that every scene holds; a later scene's copy removes itself.
@@ -292,6 +268,15 @@ public static class Scenes
     }
 
     static void Set(object target, string field, object value) => Field(target.GetType(), field).SetValue(target, value);
+
+    // Adds the handlers to the event in order, as the scene file lists them.
+    static void Wire(UnityEvent unityEvent, params UnityAction[] handlers)
+    {
+        foreach (UnityAction handler in handlers)
+        {
+            unityEvent.AddListener(handler);
+        }
+    }
 
     static UnityEvent Event(object owner, string field) => (UnityEvent)Field(owner.GetType(), field).GetValue(owner);
 

@@ -20,6 +20,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        internal static readonly List<Object> destroying = new List<Object>();
         internal static Action pendingLoad;
         private static LoopContext context = new LoopContext();
         private static readonly Stopwatch clock = Stopwatch.StartNew();
@@ -133,11 +134,11 @@ namespace UnityEngine
             pendingLoad = null;
             load?.Invoke();
 
-            foreach (GameObject o in objects.ToList())
+            foreach (Object obj in destroying)
             {
-                if (o.pendingDestroy) DestroyNow(o);
-                else foreach (Component c in o.components.Where(c => c.pendingDestroy).ToList()) DestroyNow(c);
+                if (!obj.destroyed) DestroyNow(obj);
             }
+            destroying.Clear();
         }
 
         // Runs the host's input, then frames, about 60 a second, for the given time, all on this
@@ -170,6 +171,7 @@ namespace UnityEngine
             foreach (GameObject o in objects.ToList()) DestroyNow(o);
             coroutines.Clear();
             behaviours.Clear();
+            destroying.Clear();
             pendingLoad = null;
             context = new LoopContext();
             DG.Tweening.DOTween.Clear();

@@ -16,13 +16,16 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            if (obj != null) obj.pendingDestroy = true;
+            if (obj != null && !obj.pendingDestroy)
+            {
+                obj.pendingDestroy = true;
+                Engine.destroying.Add(obj);
+            }
         }
 
         public static void DontDestroyOnLoad(Object target)
         {
             if (target is GameObject go) go.persistent = true;
-            else if (target is Component c) c.gameObject.persistent = true;
         }
 
         public static Object FindObjectOfType(Type type)
