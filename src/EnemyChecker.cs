@@ -60,9 +60,10 @@ public class EnemyChecker : MonoBehaviour {
 
     private void CheckEnemyGazeRecursive(Ray ray, Enemy enemy) {
 
-        // The hit result is not checked; if the ray hits nothing, hit.collider is null and the
-        // next lines throw.
-        Physics.Raycast(ray, out RaycastHit hit);
+        // A ray into open space hits nothing; the line ends at the ray's origin.
+        if (Physics.Raycast(ray, out RaycastHit hit) == false) {
+            return;
+        }
 
         Vector3 hitPoint = hit.point;
         enemy.linePositions.Add(hitPoint);

@@ -117,9 +117,12 @@ public class StageTests : GameTest
     [Fact]
     public void EnemySightIsDrawnAndSeeingThePlayerIsGameOver()
     {
+        // Enemy3 stands outside the walls and looks into open space.
+        Scenes.Enemies.Add((3, 5, 0f));
         Start("Stage01");
         Assert.Equal("0.00,4.00 1.45,4.00 5.45,4.00 -0.45,4.00", Sight("Enemy1"));
         Assert.Equal("6.00,1.00 4.55,1.00", Sight("Enemy2"));
+        Assert.Equal("3.00,5.00", Sight("Enemy3"));
         Do("w", "w", "w", "d", "d", "w");
         Assert.Equal("0.00,4.00 1.45,4.00 1.75,4.00", Sight("Enemy1"));
         Assert.Equal("Game Over...", Text("Text_Result"));
