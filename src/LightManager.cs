@@ -67,7 +67,7 @@ public class LightManager : MonoBehaviour
     private int wallKind;
     /// <summary>
     /// Floor of 4 for the segment count. Awake raises it to the strongest light, because every step
-    /// can cross at most one mirror, so strength n gives at most n segments.
+    /// can cross at most one mirror, so strength n gives at most n + 1 segments.
     /// </summary>
     private int maxLightStrength = 4;
     /// <summary>
@@ -172,7 +172,7 @@ public class LightManager : MonoBehaviour
         checkGameObjectText = new GameObject[stageSizeX, stageSizeY];
         provisionalLightIntensity = new SquareInformation[lightInformation.Length, stageSizeX, stageSizeY];
         preLightIntensity = new int[lightInformation.Length, stageSizeX, stageSizeY];
-        block = new Block[lightInformation.Length,maxLightStrength, 2];
+        block = new Block[lightInformation.Length,maxLightStrength + 2, 2];
         lightIntensity = new int[stageSizeX, stageSizeY];
         for (int i = 0; i < stageSizeX; i++)
         {
@@ -217,12 +217,11 @@ public class LightManager : MonoBehaviour
                 
             }
         }
-        // Only indices below stageSize are searched, so the outermost right and top edges (index
-        // stageSizeX or stageSizeY) always stay 0. Light leaving the board there meets no wall
-        // check and reads ground outside the array.
-        for (int i = 0; i < stageSizeX; i++)
+        // Indices up to stageSize are searched, so the outermost right and top edges (index
+        // stageSizeX or stageSizeY) are loaded too.
+        for (int i = 0; i <= stageSizeX; i++)
         {
-            for (int s = 0; s < stageSizeY; s++)
+            for (int s = 0; s <= stageSizeY; s++)
             {
                 for (int k = 0; k < 2; k++)
                 {
@@ -243,6 +242,8 @@ public class LightManager : MonoBehaviour
                                     wall[i, s, k] = 3;
                                     // Mirrors are numbered in scan order: x outer, y middle, side
                                     // inner. PlayerChecker relies on the same numbering.
+                                    System.Array.Resize(ref magicMirror, magicMirrorNum + 1);
+                                    magicMirror[magicMirrorNum] = new MagicMirror();
                                     magicMirror[magicMirrorNum].posX = i;
                                     magicMirror[magicMirrorNum].posY = s;
                                     magicMirror[magicMirrorNum].posW = k;
@@ -261,13 +262,13 @@ public class LightManager : MonoBehaviour
                     }
                 }
                 
-                lightIntensity[i, s] = 0;
+                if (i < stageSizeX && s < stageSizeY) lightIntensity[i, s] = 0;
             }
         }
         // Starts at 1 to match segment numbering; block[light, 0, *] stays null.
         for (int i = 0; i < lightInformation.Length; i++)
         {
-            for (int s = 1; s < maxLightStrength; s++)
+            for (int s = 1; s < maxLightStrength + 2; s++)
             {
                 for (int k = 0; k < 2; k++)
                 {
@@ -313,8 +314,9 @@ public class LightManager : MonoBehaviour
     }
     public void LightIntensityCalculator()
     {
-        // Resets every light's record, because the player may have moved a light since the last
-        // call.
+        // Resets every light's record and the combined light, because the player may have moved
+        // a light since the last call.
+        System.Array.Clear(lightIntensity, 0, lightIntensity.Length);
         for (int i = 0; i < provisionalLightIntensity.GetLength(0); i++)
         {
             for (int j = 0; j < provisionalLightIntensity.GetLength(1); j++)
@@ -338,6 +340,7 @@ public class LightManager : MonoBehaviour
             // increases each time the beam passes a magic mirror.
             isFirst1 = true;
             magicMirror1 = 1;
+            lightInformation[lightNum].isChecking = true;
             // One iteration per tile step. Setting lightStrength to 0 ends the loop early, and so
             // does the break at a solid wall.
             for (int lightStrength = lightInformation[lightNum].strength; lightStrength > 0; lightStrength--)
@@ -387,7 +390,7 @@ public class LightManager : MonoBehaviour
 
                 // Reads the wall on the edge the beam is about to cross from the current tile,
                 // using the layout described on the wall field.
-                switch (lightInformation[lightNum].way)//壁
+                switch (provisionalLightIntensity[lightNum, oldCheckPosX, oldCheckPosY].way)//壁
                 {
                     case 0:
                         wallKind = wall[oldCheckPosX + 1, oldCheckPosY, 1];
@@ -428,9 +431,8 @@ public class LightManager : MonoBehaviour
                 switch (provisionalLightIntensity[lightNum, oldCheckPosX, oldCheckPosY].way)
                 {
                     case 0://light right
-                        // Right-moving light looks up the ground of the tile it enters. Glass 2
-                        // turns it down, glass 5 turns it up, and glass 3 and 4 block it. The up,
-                        // left and down branches look up the tile being left instead.
+                        // Light looks up the ground of the tile it enters. Right-moving light is
+                        // turned down by glass 2 and up by glass 5, and glass 3 and 4 block it.
                         switch (ground[nowCheckPosX, nowCheckPosY])
                         {
                             case 0:
@@ -470,15 +472,13 @@ public class LightManager : MonoBehaviour
                                 nowCheckPosY++;
                                 break;
                         }
-                        // oldCheck follows one step behind nowCheck in the starting direction
-                        // only. After a glass turn, the wall and ground look-ups keep using that
-                        // straight line and the starting direction.
+                        // oldCheck follows one step behind nowCheck, into the tile just entered.
                         oldCheckPosX++;
                         break;
 
 
                     case 1://light up
-                        switch (ground[oldCheckPosX, oldCheckPosY])
+                        switch (ground[nowCheckPosX, nowCheckPosY])
                         {
                             case 0:
                                 lightStrength = 0;
@@ -519,7 +519,7 @@ public class LightManager : MonoBehaviour
 
 
                     case 2://light left
-                        switch (ground[oldCheckPosX, oldCheckPosY])
+                        switch (ground[nowCheckPosX, nowCheckPosY])
                         {
                             case 0:
                                 lightStrength = 0;
@@ -559,7 +559,7 @@ public class LightManager : MonoBehaviour
                         break;
 
                     case 3://light down
-                        switch (ground[oldCheckPosX, oldCheckPosY])
+                        switch (ground[nowCheckPosX, nowCheckPosY])
                         {
                             case 0:
                                 lightStrength = 0;
@@ -606,7 +606,7 @@ public class LightManager : MonoBehaviour
         // n starts at the tile past mirror n-1 and ends at the tile in front of mirror n. Running
         // all lights segment by segment means every light's earlier segments are in lightIntensity
         // before any mirror comparison.
-        for(int maxMirrorNum = 1; maxMirrorNum < maxLightStrength; maxMirrorNum++)
+        for(int maxMirrorNum = 1; maxMirrorNum < maxLightStrength + 2; maxMirrorNum++)
         {
             for (int lightNum = 0; lightNum < lightInformation.Length; lightNum++)
             {
@@ -648,14 +648,15 @@ public class LightManager : MonoBehaviour
 
                         // Stops at the tile in front of this segment's mirror. The rest of the
                         // beam waits until the next segment is processed.
-                        if(block[lightNum, maxMirrorNum,0].posX == nextCheckX && block[lightNum, maxMirrorNum, 0].posY == nextCheckY)
+                        if(provisionalLightIntensity[lightNum, nextCheckX, nextCheckY].isBlockEnd && block[lightNum, maxMirrorNum,0].posX == nextCheckX && block[lightNum, maxMirrorNum, 0].posY == nextCheckY)
                         {
                             break;
                         }
-                        if (!provisionalLightIntensity[lightNum, nextCheckX, nextCheckY].isEnd)
+                        // The beam's last tile, left with no light, has no tile after it.
+                        if (!provisionalLightIntensity[lightNum, nextCheckX, nextCheckY].isEnd && provisionalLightIntensity[lightNum, nextCheckX, nextCheckY].strength > 0)
                         {
-                            nextCheckX = provisionalLightIntensity[lightNum, nextCheckX, nextCheckY].nextSquareX;
-                            nextCheckY = provisionalLightIntensity[lightNum, nextCheckX, nextCheckY].nextSquareY;
+                            (nextCheckX, nextCheckY) = (provisionalLightIntensity[lightNum, nextCheckX, nextCheckY].nextSquareX,
+                                                        provisionalLightIntensity[lightNum, nextCheckX, nextCheckY].nextSquareY);
                             
                         }
                     }
@@ -748,8 +749,8 @@ public class LightManager : MonoBehaviour
                                 checkPointSecond = lightIntensity[magicMirror[m].posX - 1, magicMirror[m].posY];
                             }
 
-                            // Result with way minus: always true. With plus: true only when both
-                            // sides are equal. Equal sides always return true.
+                            // Way minus passes when the first side is no brighter than the second,
+                            // way plus when the second is no brighter than the first.
                             if (checkPointFirst < checkPointSecond)
                             {
                                 if (way == LightWayList.minus)
@@ -767,12 +768,12 @@ public class LightManager : MonoBehaviour
                             {
                                 if (way == LightWayList.plus)
                                 {
-                                    flag = false;
+                                    flag = true;
                                     break;
                                 }
                                 else
                                 {
-                                    flag = true;
+                                    flag = false;
                                     break;
                                 }
                             }
