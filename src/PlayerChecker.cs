@@ -43,11 +43,14 @@ public class PlayerChecker : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
+        // LightManager found the mirrors in its Awake, so the arrays are sized to them here.
+        magicMirror = new GameObject[lightManager.magicMirrorNum];
+        magicMirrorPos = new Vector3[lightManager.magicMirrorNum];
+        material = new Material[lightManager.magicMirrorNum];
+        isMirror = new bool[lightManager.magicMirrorNum];
         for (int i = 0; i < lightManager.magicMirrorNum; i++)
         {
-            // magicMirror, magicMirrorPos, material and isMirror must already be sized to
-            // magicMirrorNum.
-            magicMirrorPos[i] = magicMirror[i].transform.position;
+            magicMirrorPos[i] = lightManager.checkGameObjectWall[lightManager.magicMirror[i].posX, lightManager.magicMirror[i].posY, lightManager.magicMirror[i].posW].transform.position;
         }
         lightCalc = GameObject.Find("LightCalcurater").GetComponent<LightCalcurater>();
     }
@@ -55,8 +58,7 @@ public class PlayerChecker : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Done on the first Update rather than in Start, because the wall objects come from
-        // LightManager and its lookup must already be filled.
+        // Takes each mirror wall from LightManager's lookup, and its material, on the first Update.
         if (isFirst)//鏡状態初期化
         {
             for (int i = 0; i < lightManager.magicMirrorNum; i++)
@@ -66,9 +68,9 @@ public class PlayerChecker : MonoBehaviour
             }
             isFirst = false;
         }
+        playerPos = player.transform.position;
         if (isTaking)//光位置初期化
         {
-            playerPos = player.transform.position;
             for (int i = 0; i < lightManager.stageSizeX; i++)
             {
                 // Half-open band (i - 0.5, i + 0.5], so x = 2.5 maps to tile 2 and x = 2.51 maps
@@ -118,11 +120,11 @@ public class PlayerChecker : MonoBehaviour
 
         for (int i = 0; i < lightManager.magicMirrorNum; i++)//鏡状態切り替え
         {
-            // Only side-0 mirrors are switched. Whether the player is above the wall chooses which
-            // way is passed to MagicMirrorCalculator.
+            // Only side-0 mirrors are switched. Whether the player is north of the wall (larger z)
+            // chooses which way is passed to MagicMirrorCalculator.
             if (lightManager.magicMirror[i].posW == 0)
             {
-                if (playerPos.y > lightManager.checkGameObjectWall[lightManager.magicMirror[i].posX,lightManager.magicMirror[i].posY,lightManager.magicMirror[i].posW].transform.position.y)
+                if (playerPos.z > lightManager.checkGameObjectWall[lightManager.magicMirror[i].posX,lightManager.magicMirror[i].posY,lightManager.magicMirror[i].posW].transform.position.z)
                 {
                     if (lightManager.MagicMirrorCalculator(magicMirrorPos[i], LightManager.LightWayList.minus))
                     {
@@ -131,7 +133,7 @@ public class PlayerChecker : MonoBehaviour
                         if (isMirror[i])
                         {
                             isMirror[i] = false;
-                            material[i] = magicMirrorGlassMaterial;
+                            material[i] = magicMirror[i].GetComponent<MeshRenderer>().material = magicMirrorGlassMaterial;
                         }
                     }
                     else
@@ -139,7 +141,7 @@ public class PlayerChecker : MonoBehaviour
                         if (!isMirror[i])
                         {
                             isMirror[i] = true;
-                            material[i] = magicMirrorMirrorMaterial;
+                            material[i] = magicMirror[i].GetComponent<MeshRenderer>().material = magicMirrorMirrorMaterial;
                         }
                     }
 
@@ -151,7 +153,7 @@ public class PlayerChecker : MonoBehaviour
                         if (isMirror[i])
                         {
                             isMirror[i] = false;
-                            material[i] = magicMirrorGlassMaterial;
+                            material[i] = magicMirror[i].GetComponent<MeshRenderer>().material = magicMirrorGlassMaterial;
                         }
                     }
                     else
@@ -159,7 +161,7 @@ public class PlayerChecker : MonoBehaviour
                         if (!isMirror[i])
                         {
                             isMirror[i] = true;
-                            material[i] = magicMirrorMirrorMaterial;
+                            material[i] = magicMirror[i].GetComponent<MeshRenderer>().material = magicMirrorMirrorMaterial;
                         }
                     }
                 }
