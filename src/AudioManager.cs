@@ -34,9 +34,9 @@ public class AudioManager : MonoBehaviour
     }
 
     public void OnChangeVolume() {
-        // No default here, so a missing key reads as 0 and mutes that channel.
-        audioSource[0].volume = PlayerPrefs.GetFloat("Settings_BGM") / 20;
-        audioSource[1].volume = PlayerPrefs.GetFloat("Settings_SE") / 20;
+        // Unset keys default to 10, as in Awake.
+        audioSource[0].volume = PlayerPrefs.GetFloat("Settings_BGM", 10) / 20;
+        audioSource[1].volume = PlayerPrefs.GetFloat("Settings_SE", 10) / 20;
     }
 
     public void OnButtonClick() {

@@ -107,7 +107,7 @@ public class TransitionManager : SingletonMonoBehaviour<TransitionManager>
     public void OnSettingsClose()
     {
         // Stored SE value is divided by 20, e.g. 10 gives volume 0.5.
-        source.volume = PlayerPrefs.GetFloat("Settings_SE") / 20;
+        source.volume = PlayerPrefs.GetFloat("Settings_SE", 10) / 20;
         source.PlayOneShot(click);
         groupSettings.DOFade(0f, 0.3f);
         groupSettings.blocksRaycasts = false;
