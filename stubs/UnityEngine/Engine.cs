@@ -110,7 +110,7 @@ namespace UnityEngine
         private static void Frame()
         {
             frameCount++;
-            Time.time = (float)clock.Elapsed.TotalSeconds;
+            Time.time = frameCount * FrameTime;
             Input.NextFrame();
 
             List<MonoBehaviour> live = behaviours.Where(b => !b.destroyed && !b.pendingDestroy && b.enabled && b.gameObject.activeInHierarchy).ToList();
@@ -141,8 +141,8 @@ namespace UnityEngine
             destroying.Clear();
         }
 
-        // Runs the host's input, then frames, about 60 a second, for the given time, all on this
-        // thread with the loop's SynchronizationContext.
+        // Runs the host's input, then the given time's frames, each 1/60 s of game time and at
+        // most 60 a real second, all on this thread with the loop's SynchronizationContext.
         public static void Run(float seconds, Action input = null)
         {
             SynchronizationContext previous = SynchronizationContext.Current;
@@ -150,8 +150,7 @@ namespace UnityEngine
             try
             {
                 input?.Invoke();
-                var until = clock.Elapsed + TimeSpan.FromSeconds(seconds);
-                while (clock.Elapsed < until)
+                for (int frames = (int)Math.Round(seconds / FrameTime); frames > 0; frames--)
                 {
                     TimeSpan next = clock.Elapsed + TimeSpan.FromSeconds(FrameTime);
                     Frame();
