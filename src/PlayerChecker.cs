@@ -50,7 +50,8 @@ public class PlayerChecker : MonoBehaviour
         isMirror = new bool[lightManager.magicMirrorNum];
         for (int i = 0; i < lightManager.magicMirrorNum; i++)
         {
-            magicMirrorPos[i] = lightManager.checkGameObjectWall[lightManager.magicMirror[i].posX, lightManager.magicMirror[i].posY, lightManager.magicMirror[i].posW].transform.position;
+            magicMirror[i] = lightManager.checkGameObjectWall[lightManager.magicMirror[i].posX, lightManager.magicMirror[i].posY, lightManager.magicMirror[i].posW];
+            magicMirrorPos[i] = magicMirror[i].transform.position;
         }
         lightCalc = GameObject.Find("LightCalcurater").GetComponent<LightCalcurater>();
     }
