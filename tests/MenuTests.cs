@@ -24,6 +24,17 @@ public class MenuTests : GameTest
         Assert.Same(Get<Camera>("Main Camera"), first.GetComponent<Canvas>().worldCamera);
     }
 
+    // Chooses stage 2, checks the start button's text and colour, presses it and checks the scene.
+    static void ChooseStageTwoAndStart(string startText, Color startColor, string sceneAfter)
+    {
+        Do("click 2");
+        Assert.Equal("ステージ02", GameObject.Find("StageIndicater").GetComponentInChildren<TextMeshProUGUI>().text);
+        Assert.Equal(startText, GameObject.Find("Button_Start").GetComponentInChildren<TextMeshProUGUI>().text);
+        Assert.Equal(startColor, ButtonColor("Button_Start"));
+        Do("click Button_Start");
+        Assert.Equal(sceneAfter, SceneManager.GetActiveScene().name);
+    }
+
     [Fact]
     public void ScenesChangeWithSoundFadeAndOneTransitionManager()
     {
@@ -60,12 +71,7 @@ public class MenuTests : GameTest
         Start("StageChoice");
         Assert.Equal(Color.white, ButtonColor("2"));
         Assert.Equal(Color.gray, ButtonColor("3"));
-        Do("click 2");
-        Assert.Equal("ステージ02", GameObject.Find("StageIndicater").GetComponentInChildren<TextMeshProUGUI>().text);
-        Assert.Equal("開始", GameObject.Find("Button_Start").GetComponentInChildren<TextMeshProUGUI>().text);
-        Assert.Equal(Color.white, ButtonColor("Button_Start"));
-        Do("click Button_Start");
-        Assert.Equal("Stage02", SceneManager.GetActiveScene().name);
+        ChooseStageTwoAndStart("開始", Color.white, "Stage02");
     }
 
     [Fact]
@@ -74,11 +80,7 @@ public class MenuTests : GameTest
         Start("StageChoice");
         Assert.Equal(Color.white, ButtonColor("1"));
         Assert.Equal(Color.gray, ButtonColor("2"));
-        Do("click 2");
-        Assert.Equal("未開放", GameObject.Find("Button_Start").GetComponentInChildren<TextMeshProUGUI>().text);
-        Assert.Equal(Color.gray, ButtonColor("Button_Start"));
-        Do("click Button_Start");
-        Assert.Equal("StageChoice", SceneManager.GetActiveScene().name);
+        ChooseStageTwoAndStart("未開放", Color.gray, "StageChoice");
     }
 
     [Fact]
