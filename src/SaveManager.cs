@@ -15,7 +15,7 @@ public class SaveManager : MonoBehaviour
     {
         // LEVEL holds the highest cleared stage id and only ever rises.
         int stageRecord = PlayerPrefs.GetInt("LEVEL");
-        int id = base.gameObject.GetComponent<StageInfo>().id;
+        int id = gameObject.GetComponent<StageInfo>().id;
         if(id > stageRecord)
         {
             PlayerPrefs.SetInt("LEVEL", id);

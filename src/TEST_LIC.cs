@@ -24,7 +24,7 @@ public class TEST_LIC : MonoBehaviour
         {
             for(int j = 0; j < stage.size.y; j++)
             {
-                texts[i, j] = base.transform.Find(
+                texts[i, j] = transform.Find(
                     string.Format("LightIntensityText{0}-{1}", i, j)).GetComponent<Text>();
             }
         }

@@ -13,7 +13,7 @@ public class TorchManager : MonoBehaviour
     void Start()
     {
         // The child order found here is the index order that init and save both rely on.
-        torchInfos = base.gameObject.GetComponentsInChildren<TorchInfo>();
+        torchInfos = gameObject.GetComponentsInChildren<TorchInfo>();
 
         // Takes a save at stage start, so loading before any save restores the start layout.
         SaveTorchInfos();
