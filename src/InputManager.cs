@@ -27,8 +27,7 @@ public class InputManager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        UnityAction onMoveComplete = new UnityAction(OnMoveComplete);
-        GameObject.Find("Player").GetComponent<PlayerController>().eventOnMoveComplete.AddListener(onMoveComplete);
+        GameObject.Find("Player").GetComponent<PlayerController>().eventOnMoveComplete.AddListener(OnMoveComplete);
     }
 
     // Update is called once per frame
