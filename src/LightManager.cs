@@ -132,7 +132,7 @@ public class LightManager : MonoBehaviour
     {
         plus,minus
     }
-    private int magicMirror1;
+    private int blockNum;
     private int nextCheckX;
     private int nextCheckY;
     private void Awake()
@@ -336,10 +336,10 @@ public class LightManager : MonoBehaviour
         //フラグ初期化
         for (int lightNum = 0; lightNum < lightInformation.Length; lightNum++)
         {
-            // magicMirror1 is the current segment number for this light. It starts at 1 and
+            // blockNum is the current segment number for this light. It starts at 1 and
             // increases each time the beam passes a magic mirror.
             isFirst1 = true;
-            magicMirror1 = 1;
+            blockNum = 1;
             lightInformation[lightNum].isChecking = true;
             // One iteration per tile step. Setting lightStrength to 0 ends the loop early, and so
             // does the break at a solid wall.
@@ -407,17 +407,17 @@ public class LightManager : MonoBehaviour
                 }
                 // Records the segment the tile belongs to before any mirror is crossed, so the
                 // tile in front of a mirror belongs to the earlier segment.
-                provisionalLightIntensity[lightNum, oldCheckPosX, oldCheckPosY].block = magicMirror1;
+                provisionalLightIntensity[lightNum, oldCheckPosX, oldCheckPosY].block = blockNum;
                 // A magic mirror does not stop the first trace. It only records the tiles on both
                 // sides so the second pass can decide later whether light passes.
                 if (wallKind == 3)
                 {
                     provisionalLightIntensity[lightNum, oldCheckPosX, oldCheckPosY].isBlockEnd = true;
-                    block[lightNum, magicMirror1, 0].posX = oldCheckPosX;
-                    block[lightNum, magicMirror1, 0].posY = oldCheckPosY;
-                    block[lightNum, magicMirror1, 1].posX = nowCheckPosX;
-                    block[lightNum, magicMirror1, 1].posY = nowCheckPosY;
-                    magicMirror1++;
+                    block[lightNum, blockNum, 0].posX = oldCheckPosX;
+                    block[lightNum, blockNum, 0].posY = oldCheckPosY;
+                    block[lightNum, blockNum, 1].posX = nowCheckPosX;
+                    block[lightNum, blockNum, 1].posY = nowCheckPosY;
+                    blockNum++;
                 }
 
                 // A normal wall (code 1) stops the beam on the current tile. A glass wall (code 2)
@@ -687,7 +687,7 @@ public class LightManager : MonoBehaviour
         float checkPosX = 0;
         float checkPosY = 0;
         int checkMirrorDirection = 0;
-        bool flag = false;
+        bool isPass = false;
         for(int i = 0; i < stageSizeX; i++)
         {
             // A world x within 0.3 to 0.7 below integer i is a side-1 (vertical) edge at index i.
@@ -755,12 +755,12 @@ public class LightManager : MonoBehaviour
                             {
                                 if (way == LightWayList.minus)
                                 {
-                                    flag = true;
+                                    isPass = true;
                                     break;
                                 }
                                 else
                                 {
-                                    flag = false;
+                                    isPass = false;
                                     break;
                                 }
                             }
@@ -768,18 +768,18 @@ public class LightManager : MonoBehaviour
                             {
                                 if (way == LightWayList.plus)
                                 {
-                                    flag = true;
+                                    isPass = true;
                                     break;
                                 }
                                 else
                                 {
-                                    flag = false;
+                                    isPass = false;
                                     break;
                                 }
                             }
                             else if (checkPointFirst == checkPointSecond)
                             {
-                                flag = true;
+                                isPass = true;
                                 break;
                             }
 
@@ -792,7 +792,7 @@ public class LightManager : MonoBehaviour
             }
         }
        
-        return flag;
+        return isPass;
     }
     
 }
