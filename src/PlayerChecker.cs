@@ -101,24 +101,6 @@ public class PlayerChecker : MonoBehaviour
             
         }
 
-        WallInfo[,] wallSet = lightCalc.wallMap;
-
-        var yMax = wallSet.GetUpperBound(0);
-        var xMax = wallSet.GetUpperBound(1);
-
-        for (var y = wallSet.GetLowerBound(0); y <= yMax; y++)
-        {
-            for (var x = wallSet.GetLowerBound(1); x <= xMax; x++)
-            {
-                WallInfo temp = wallSet[y, x];
-                if (temp != null)
-                {
-                    _ = temp.wallType;
-                }
-            }
-        }
-
-
         for (int i = 0; i < lightManager.magicMirrorNum; i++)//鏡状態切り替え
         {
             // Only side-0 mirrors are switched. Whether the player is north of the wall (larger z)
