@@ -107,7 +107,7 @@ public class UIManager : MonoBehaviour
     {
         // Each Space press toggles the key help, so the panel visibility follows the press count
         // parity.
-        isOverLook = isOverLook == false ? true : false;
+        isOverLook = !isOverLook;
         if (isOverLook == true)
         {
             groupKeyInfo.DOFade(1, 0.3f);
